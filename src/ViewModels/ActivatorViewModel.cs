@@ -43,7 +43,7 @@ namespace ActivatorViewer.ViewModels
                         .Deserialize(root.CreateReader()) as ObservableCollection<CommandEx>).Select(item => new Func<Measurement, Measurement, Command>((firstMeasure, lastMeasure) =>
                         {
                             // A command without measurements adds nothing to the list and keeps
-                            // its deserialized CurrentQ and Duration.
+                            // CurrentQ and Duration at zero, as neither is serialized.
                             if (firstMeasure != null && lastMeasure != null)
                             {
                                 // Measurements are gathered in command order into one flat list
@@ -57,7 +57,7 @@ namespace ActivatorViewer.ViewModels
                             // prev must be set here so the next command measures its duration from
                             // this one.
                             return new Command(prev = item);
-                        })(item.Measurements.FirstOrDefault(),item.Measurements.LastOrDefault()))),
+                        })(item.Measurements?.FirstOrDefault(),item.Measurements?.LastOrDefault()))),
                         measurements, 
                         root.Attribute("NameBattery")?.Value,
                         int.Parse(root.Attribute("DeltaV")?.Value ?? "300"),

@@ -10,6 +10,8 @@ using System.Windows.Media;
 using ActivatorViewer.Models;
 using ActivatorViewer.Resources;
 
+using Control = System.Windows.Controls.Control;
+
 namespace ActivatorViewer.ViewModels
 {
     class ChartsViewModel : BaseViewModel

@@ -77,7 +77,7 @@ namespace System.Windows.Controls.DataVisualization.Charting
 
         internal void Redraw()
         {
-            title.Text = Axes.FirstOrDefault(axis => axis.Orientation == AxisOrientation.Y)?.Title?.ToString();
+            title.Text = AxisY?.Title?.ToString();
             foreach (LineSeries series in Series) series.InvalidateVisual();
         }
     }

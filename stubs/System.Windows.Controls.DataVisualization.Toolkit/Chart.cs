@@ -2,6 +2,7 @@
 // which NuGet does not serve here. A plain renderer: each series is drawn as a polyline over the
 // plot area; no legend, ticks or animation.
 using System.Collections;
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Windows.Data;
@@ -84,8 +85,9 @@ namespace System.Windows.Controls.DataVisualization.Charting
 
     /// <summary>
     /// Draws its items as a polyline: X through IndependentValueBinding (a DateTime or a number),
-    /// scaled to the span of its own values; Y through DependentValueBinding, scaled to the chart's
-    /// Y axis. The colour is the Background that DataPointStyle sets.
+    /// scaled to the span of the values of all the chart's series, as one shared X axis; Y through
+    /// DependentValueBinding, scaled to the chart's Y axis. The colour is the Background that
+    /// DataPointStyle sets.
     /// </summary>
     public class LineSeries : FrameworkElement
     {
@@ -117,9 +119,11 @@ namespace System.Windows.Controls.DataVisualization.Charting
             LinearAxis axis = Owner?.AxisY;
             if (items == null || axis?.Minimum == null || axis.Maximum == null) return;
             Func<object, string, double> read = (item, path) => new Func<object, double>(value => value is DateTime date ? date.Ticks : Convert.ToDouble(value))(item.GetType().GetProperty(path).GetValue(item));
-            var values = items.Cast<object>().Select(item => new Point(read(item, IndependentValueBinding.Path.Path), read(item, DependentValueBinding.Path.Path))).ToList();
+            Func<LineSeries, List<Point>> pointsOf = series => (series.items ?? new object[0]).Cast<object>().Select(item => new Point(read(item, series.IndependentValueBinding.Path.Path), read(item, series.DependentValueBinding.Path.Path))).ToList();
+            var values = pointsOf(this);
             if (values.Count < 2) return;
-            double minX = values.Min(point => point.X), spanX = values.Max(point => point.X) - minX;
+            var shared = Owner.Series.SelectMany(pointsOf).ToList();
+            double minX = shared.Min(point => point.X), spanX = shared.Max(point => point.X) - minX;
             var points = values.Select(point => new Point(spanX.Equals(0d) ? 0 : (point.X - minX) / spanX * ActualWidth,
                 (axis.Maximum.Value - point.Y) / (axis.Maximum.Value - axis.Minimum.Value) * ActualHeight)).ToList();
             var pen = new Pen(DataPointStyle?.Setters.OfType<Setter>().FirstOrDefault(setter => setter.Property == Control.BackgroundProperty)?.Value as Brush ?? Brushes.Black, 1.5);

@@ -37,9 +37,9 @@ namespace ActivatorViewer.Models
 		public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
         {
             IEnumerable<FieldInfo> literals = targetType.GetFields().Where(@field => @field.IsLiteral);
-            // Matches by localized description text among the enum's constants and returns the
-            // field name as a string, not an enum value.
-            return literals.FirstOrDefault(@field => @field.GetCustomAttributes(typeof(DescriptionAttribute), false).Any(attribute => ((DescriptionAttribute)attribute).Description.Equals(value))).Name;
+            // Matches by localized description text among the enum's constants and returns that
+            // constant's enum value, or null when no description matches.
+            return literals.FirstOrDefault(@field => @field.GetCustomAttributes(typeof(DescriptionAttribute), false).Any(attribute => ((DescriptionAttribute)attribute).Description.Equals(value)))?.GetValue(null);
         }
 
     }

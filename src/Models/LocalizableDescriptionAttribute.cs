@@ -41,8 +41,8 @@ namespace ActivatorViewer.Models
                     Action<System.Resources.ResourceManager> action = resMan =>
                     {
                         // The original description text is used as the resource key. A missing key
-                        // makes GetString return null.
-                        if ((resMan == null).Equals(false)) DescriptionValue = resMan.GetString(DescriptionValue, _resourcesType.InvokeMember("Culture", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.GetProperty, null, null, new object[] { }) as System.Globalization.CultureInfo);
+                        // keeps that text as the description.
+                        if ((resMan == null).Equals(false)) DescriptionValue = resMan.GetString(DescriptionValue, _resourcesType.InvokeMember("Culture", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.GetProperty, null, null, new object[] { }) as System.Globalization.CultureInfo) ?? DescriptionValue;
                     };
                     // The resources type must expose static ResourceManager and Culture
                     // properties, as the generated Strings class does.

@@ -50,13 +50,15 @@ namespace ActivatorViewer.ViewModels
                                 // for the model.
                                 measurements = new ObservableCollection<Measurement>(measurements.Concat(item.Measurements));
                                 item.CurrentQ = lastMeasure.Q - firstMeasure.Q;
-                                // Duration runs from the previous command's last measurement, or
-                                // from this command's own first one when it is the first command.
+                                // Duration runs from the last measurement of the previous command
+                                // that has any, or from this command's own first one when none
+                                // does.
                                 item.Duration = lastMeasure.Date - (prev == null ? firstMeasure.Date : prev.Measurements.Last().Date);
+                                // prev must be set here so the next command measures its duration
+                                // from this one.
+                                prev = item;
                             }
-                            // prev must be set here so the next command measures its duration from
-                            // this one.
-                            return new Command(prev = item);
+                            return new Command(item);
                         })(item.Measurements?.FirstOrDefault(),item.Measurements?.LastOrDefault()))),
                         measurements, 
                         root.Attribute("NameBattery")?.Value,
@@ -76,9 +78,11 @@ namespace ActivatorViewer.ViewModels
                     model = new ActivatorModel(
                         new ObservableCollection<Command> (arrayOfCommand.Commands.Select(item => new Func<Command, Command>(command => {
                             // The Command argument is built before this body runs, so inside its
-                            // initializer prev still refers to the previous item. Assigning prev
-                            // here hands the current item to the next one.
-                            prev = item; return command;
+                            // initializer prev still refers to the previous item with records.
+                            // Assigning prev here hands the current item to the next one when it
+                            // has records.
+                            if ((item.Data.Length >> 4).Equals(0).Equals(false)) prev = item;
+                            return command;
                         })(new Command()
                         {
                             Mode = (ModeWork)Enum.Parse(typeof(ModeWork), item.Mode),
@@ -103,10 +107,10 @@ namespace ActivatorViewer.ViewModels
                                 // minute, second.
                                 var time = new DateTime(2000 + item.Data[offset + 5], item.Data[offset + 4], 
                                 item.Data[offset + 3], item.Data[offset], item.Data[offset + 1], item.Data[offset + 2]);
-                                // The first command's duration runs from its own first record.
-                                // Every later command's duration runs from the last record of the
-                                // previous command, so gaps between commands count toward the
-                                // later one.
+                                // The first command with records measures its duration from its
+                                // own first record. Every later one runs from the last record of
+                                // the previous command with records, so gaps between commands
+                                // count toward the later one.
                                 var otherTime = prev == null ? new DateTime(2000 + item.Data[5], item.Data[4], item.Data[3], 
                                 item.Data[0], item.Data[1], item.Data[2]) : new Func<int, DateTime> (o => new DateTime(prev.Data[o + 5] + 2000, prev.Data[o + 4], prev.Data[o + 3], 
                                 prev.Data[o], prev.Data[o + 1], prev.Data[o + 2])) (prev.Data.Length - 16);

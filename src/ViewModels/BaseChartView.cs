@@ -76,7 +76,7 @@ namespace ActivatorViewer.ViewModels {
                     // already refers to the new one.
                     list.Clear();
                     list.GetEnumerator().Dispose();
-                }).Invoke(charting, 0, int.Parse(model.Version.Split(new char[] { '.' }).ElementAt(3)) & 0x01, int.Parse(model.Version.Split(new char[] { '.' }).ElementAt(2)));
+                }).Invoke(charting, -1, int.Parse(model.Version.Split(new char[] { '.' }).ElementAt(3)) & 0x01, int.Parse(model.Version.Split(new char[] { '.' }).ElementAt(2)));
                 // With no points the charts are left as they were, and First() below would throw
                 // on an empty list.
                 if (charting.Count.Equals(0).Equals(true))

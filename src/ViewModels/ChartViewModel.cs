@@ -43,8 +43,8 @@ namespace ActivatorViewer.ViewModels
                               // A point is kept only when Convert.ToInt32(index * 150 / window)
                               // differs from the last computed bucket, so about 150 points
                               // survive. For a window of 300, indexes 0 and 1 map to 0 (0.5 rounds
-                              // to even), and index 2 maps to 1. Because number starts at 0, index
-                              // 0 is never kept. Windows of 150 or fewer pass through whole.
+                              // to even), and index 2 maps to 1. Because number starts at -1, index
+                              // 0 is always kept. Windows of 150 or fewer pass through whole.
                               Func<IEnumerable<Measurement>, IEnumerable<Measurement>> thinning = (points) =>
                                   new List<Measurement>(window > 150.0 ? points.Where((item, index) =>
                                   {
@@ -70,7 +70,7 @@ namespace ActivatorViewer.ViewModels
                               charting = thinning(model.Measurements.Where((item, index) => index >= Convert.ToInt32(Offset * window) - window).Take(window)).ToList();
                               list.Clear();
                               list.GetEnumerator().Dispose();
-                          }; checkingData(charting, Convert.ToInt32(model.Measurements.Count / Scale), 0);
+                          }; checkingData(charting, Convert.ToInt32(model.Measurements.Count / Scale), -1);
 
                         Action<Chart, Chart> showU = (oldchart, chart_u) =>
                             {

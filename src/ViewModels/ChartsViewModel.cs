@@ -106,7 +106,7 @@ namespace ActivatorViewer.ViewModels
                                 IndependentValuePath = "Y",
                                 ItemsSource = new Func<IEnumerable<Tuple<int, double>>, int, IEnumerable<Tuple<int, double>>>((points, number) =>
                                     { return (window > pointsChart) ? points.Where((point, i) => { int oldNumber = number; return (number = Convert.ToInt32(i * pointsChart / window)).Equals(oldNumber).Equals(false); }) : points; })
-                                .Invoke(item.Measurements.Select((point, i) => new Tuple<int, double>(i, point.U * (1 + args.ElementAt(index).Item2 * (item.Commands.ElementAt(point.NumberCommand).Mode.Equals(ModeWork.Discharge) ? args.ElementAt(index).Item3 % 10 : args.ElementAt(index).Item3 / 10)))).Where((point, i) => i >= Convert.ToInt32(Offset * window) - window).Take(window), 0),
+                                .Invoke(item.Measurements.Select((point, i) => new Tuple<int, double>(i, point.U * (1 + args.ElementAt(index).Item2 * (item.Commands.ElementAt(point.NumberCommand).Mode.Equals(ModeWork.Discharge) ? args.ElementAt(index).Item3 % 10 : args.ElementAt(index).Item3 / 10)))).Where((point, i) => i >= Convert.ToInt32(Offset * window) - window).Take(window), -1),
 
 
                                 DependentValueBinding = new Binding("Item2"),
@@ -158,7 +158,7 @@ namespace ActivatorViewer.ViewModels
                                 IndependentValuePath = "Y",
                                 ItemsSource = new Func<IEnumerable<Tuple<int, double>>, int, IEnumerable<Tuple<int, double>>>((points, number) =>
                                     { return (window > pointsChart) ? points.Where((point, i) => { int oldNumber = number; return (number = Convert.ToInt32(i * pointsChart / window)).Equals(oldNumber).Equals(false); }) : points; })
-                                .Invoke(item.Measurements.Select((point, i) => new Tuple<int, double>(i, point.I * (1 + (args.ElementAt(index).Item2.Equals(0) ? item.Commands.ElementAt(point.NumberCommand).Mode.Equals(ModeWork.Discharge) ? args.ElementAt(index).Item3 % 10 : args.ElementAt(index).Item3 / 10 : 0)))).Where((point, i) => i >= Convert.ToInt32(Offset * window) - window).Take(window), 0),
+                                .Invoke(item.Measurements.Select((point, i) => new Tuple<int, double>(i, point.I * (1 + (args.ElementAt(index).Item2.Equals(0) ? item.Commands.ElementAt(point.NumberCommand).Mode.Equals(ModeWork.Discharge) ? args.ElementAt(index).Item3 % 10 : args.ElementAt(index).Item3 / 10 : 0)))).Where((point, i) => i >= Convert.ToInt32(Offset * window) - window).Take(window), -1),
 
 
                                 DependentValueBinding = new Binding("Item2"),

@@ -69,23 +69,24 @@ namespace ActivatorViewer.ViewModels
         }
 
         /// <summary>
-        /// Right-drag ends by zooming to the dragged rectangle. The rectangle is removed and
-        /// capture released even when no zoom happens.
+        /// A right-drag still in progress ends by zooming to the dragged rectangle. The rectangle
+        /// is removed and capture released even when no zoom happens.
         /// </summary>
         private void AssociatedObject_MouseRightButtonUp(object sender, MouseButtonEventArgs e)
         {
             Action<Canvas> action = Content =>
             {
-                if ((Content == null).Equals(false))
+                if ((Content == null).Equals(false) && PressedRightButton)
                 {
                     PressedRightButton = false;
                     Content.Children.Remove(rectangle);
                     Content.ReleaseMouseCapture();
                     Action<ChartViewModel, LineSeries> none = (vm, lineSeries) =>
                     {
-                        // A series with zero width or height would make every ratio below divide
-                        // by zero, so zooming is skipped until it has been laid out.
-                        if (vm != null && lineSeries != null && (lineSeries.ActualWidth.Equals(0d) || lineSeries.ActualHeight.Equals(0d)).Equals(false))
+                        // A series or rectangle with zero width or height would make the ratios
+                        // below divide by zero, so zooming is skipped until the series has been
+                        // laid out, and for a click or a flat drag.
+                        if (vm != null && lineSeries != null && (lineSeries.ActualWidth.Equals(0d) || lineSeries.ActualHeight.Equals(0d) || rectangle.Width.Equals(0d) || rectangle.Height.Equals(0d)).Equals(false))
                         {
                             Action<double> y = startY =>
                             {
@@ -101,9 +102,7 @@ namespace ActivatorViewer.ViewModels
                                         vm.ScaleU = scale;
                                     };
                                     // New scale is the series height over the rectangle height in
-                                    // unscaled units, capped at 10 for the "U" series. A
-                                    // zero-height rectangle divides to infinity and is then
-                                    // capped.
+                                    // unscaled units, capped at 10 for the "U" series.
                                     u(Math.Min(lineSeries.ActualHeight / (rectangle.Height / vm.ScaleU), 10));
                                 }
                                 else

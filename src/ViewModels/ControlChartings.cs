@@ -65,7 +65,8 @@ namespace ActivatorViewer.ViewModels
 
         void AssociatedObject_MouseRightButtonUp(object sender, MouseButtonEventArgs e) => (new Action<Canvas>(Content =>
         {
-            if ((Content == null).Equals(false))
+            // Only a right drag still in progress ends in a zoom.
+            if ((Content == null).Equals(false) && PressedRightButton)
             {
                 PressedRightButton = false;
                 Content.Children.Remove(rectangle);
@@ -73,9 +74,10 @@ namespace ActivatorViewer.ViewModels
 
                 (new Action<ChartsViewModel, LineSeries>((ChartsViewModel vm, LineSeries lineSeries) =>
                 {
-                    // Skips the zoom when there is no view model or series, or before layout has
-                    // given the series a size, which would otherwise divide by zero.
-                    if ((vm == null || lineSeries == null).Equals(false) && (lineSeries.ActualWidth.Equals(0.0) || lineSeries.ActualHeight.Equals(0.0)).Equals(false))
+                    // Skips the zoom when there is no view model or series, before layout has
+                    // given the series a size, or when the box has no width or height, which
+                    // would otherwise divide by zero.
+                    if ((vm == null || lineSeries == null).Equals(false) && (lineSeries.ActualWidth.Equals(0.0) || lineSeries.ActualHeight.Equals(0.0) || rectangle.Width.Equals(0.0) || rectangle.Height.Equals(0.0)).Equals(false))
                     {
                         (new Action<double>(startY =>
                         {

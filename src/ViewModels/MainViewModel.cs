@@ -58,10 +58,9 @@ namespace ActivatorViewer.ViewModels
 								{
 									if (item == null)
 									{
-										// OpenFiles is called once per file and only the stream at
-										// this index is disposed. The order of FileNames and
-										// OpenFiles is assumed to match.
-										using (System.IO.Stream fileStream = openFileDialog.OpenFiles().ElementAt(index)) { vm.ListTabItems.Add(new ActivatorViewModel(fileStream, name)); }
+										// Only this file is opened for reading, and its stream is
+										// disposed once the tab is built.
+										using (System.IO.Stream fileStream = System.IO.File.OpenRead(name)) { vm.ListTabItems.Add(new ActivatorViewModel(fileStream, name)); }
 										return vm.ListTabItems.Count - 1;
 									}
 									else

@@ -139,8 +139,8 @@ namespace ActivatorViewer.ViewModels
         {
             if ((Content == null).Equals(false))
             {
-                // endPoint is updated on every move, even without a pressed button, so a
-                // right-button release with no move in between uses the last hover position.
+                // endPoint is updated on every move, even without a pressed button. A right-button
+                // release with no move in between leaves the box empty, so nothing is zoomed.
                 endPoint = e.GetPosition(Content);
 
                 if (PressedRightButton)

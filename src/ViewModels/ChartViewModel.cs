@@ -46,11 +46,11 @@ namespace ActivatorViewer.ViewModels
                               // to even), and index 2 maps to 1. Because number starts at -1, index
                               // 0 is always kept. Windows of 150 or fewer pass through whole.
                               Func<IEnumerable<Measurement>, IEnumerable<Measurement>> thinning = (points) =>
-                                  new List<Measurement>(window > 150.0 ? points.Where((item, index) =>
+                                  new List<Measurement>(window > pointsChart ? points.Where((item, index) =>
                                   {
                                       Func<int, bool> changed = (oldNumber) =>
                                           {
-                                              number = Convert.ToInt32(index * 150.0 / window);
+                                              number = Convert.ToInt32(index * pointsChart / window);
                                               return !number.Equals(oldNumber);
                                           };
                                       return changed(number);

@@ -201,7 +201,7 @@ namespace ActivatorViewer.ViewModels
                             if (min > MaxU) { MaxU = max; MinU = min; } else { MinU = min; MaxU = max; }
                         }).Invoke(min + (maximumU - minimumU) / ScaleU);
                     }).Invoke(minimumU + ((maximumU - minimumU) / ScaleU * (ScaleU - ValueU)));
-                }).Invoke(args.Min(item => (item.Item1.Equals(21)) ? 0 : 0), args.Max(item => ((item.Item1.Equals(21)) ? maxValueU_2 : maxValueU_1) * item.Item2));
+                }).Invoke(args.Min(item => (item.Item1.Equals(21)) ? minValueU_2 : minValueU_1), args.Max(item => ((item.Item1.Equals(21)) ? maxValueU_2 : maxValueU_1) * item.Item2));
             }).Invoke(charting.Select(item => Tuple.Create(
                     int.Parse(item.Version.Split('.').First()),
                     1 + (int.Parse(item.Version.Split('.').ElementAt(3)) & 1) * int.Parse(item.Version.Split('.').ElementAt(2)) / 10)));

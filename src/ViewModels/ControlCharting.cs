@@ -81,7 +81,7 @@ namespace ActivatorViewer.ViewModels
                     PressedRightButton = false;
                     Content.Children.Remove(rectangle);
                     Content.ReleaseMouseCapture();
-                    Action<ChartViewModel, LineSeries> none = (vm, lineSeries) =>
+                    Action<ChartViewModel, LineSeries> zoom = (vm, lineSeries) =>
                     {
                         // A series or rectangle with zero width or height would make the ratios
                         // below divide by zero, so zooming is skipped until the series has been
@@ -135,7 +135,7 @@ namespace ActivatorViewer.ViewModels
                     };
                     // Assumes the canvas's first child is a ContentControl holding a Chart. Only
                     // the chart's first series decides which axis is zoomed.
-                    none(Content.DataContext as ChartViewModel, ((Content.Children[0] as ContentControl)?.Content as Chart).Series.FirstOrDefault() as LineSeries);
+                    zoom(Content.DataContext as ChartViewModel, ((Content.Children[0] as ContentControl)?.Content as Chart).Series.FirstOrDefault() as LineSeries);
                 }
             };
             action(sender as Canvas);
@@ -182,7 +182,7 @@ namespace ActivatorViewer.ViewModels
                     }
                     if (PressedLeftButton)
                     {
-                        Action<ChartViewModel, LineSeries> none = (vm, lineSeries) =>
+                        Action<ChartViewModel, LineSeries> pan = (vm, lineSeries) =>
                         {
                             if (vm != null && lineSeries != null && (lineSeries.ActualWidth.Equals(0d) || lineSeries.ActualHeight.Equals(0d)).Equals(false))
                             {
@@ -212,7 +212,7 @@ namespace ActivatorViewer.ViewModels
                                 x((endPoint.Value.X - startPoint.Value.X) / lineSeries.ActualWidth);
                             }
                         };
-                        none(Content.DataContext as ChartViewModel, ((Content.Children[0] as ContentControl)?.Content as Chart).Series.FirstOrDefault() as LineSeries);
+                        pan(Content.DataContext as ChartViewModel, ((Content.Children[0] as ContentControl)?.Content as Chart).Series.FirstOrDefault() as LineSeries);
                     }
                 }
             };

@@ -75,7 +75,6 @@ namespace ActivatorViewer.ViewModels {
                     // The list passed in is the previous charting list, cleared after charting
                     // already refers to the new one.
                     list.Clear();
-                    list.GetEnumerator().Dispose();
                 }).Invoke(charting, -1, int.Parse(model.Version.Split(new char[] { '.' }).ElementAt(3)) & 0x01, int.Parse(model.Version.Split(new char[] { '.' }).ElementAt(2)));
                 // With no points the charts are left as they were, and First() below would throw
                 // on an empty list.

@@ -69,7 +69,6 @@ namespace ActivatorViewer.ViewModels
                               // indexes 250 to 499.
                               charting = thinning(model.Measurements.Where((item, index) => index >= Convert.ToInt32(Offset * window) - window).Take(window)).ToList();
                               list.Clear();
-                              list.GetEnumerator().Dispose();
                           }; checkingData(charting, Convert.ToInt32(model.Measurements.Count / Scale), -1);
 
                         Action<Chart, Chart> showU = (oldchart, chart_u) =>
